@@ -257,5 +257,16 @@ public class NPCController : MonoBehaviour {
                 ischair4 = true;
             }
         }
+
+        // A seated guest takes a cooked pizza of its order, gets up and walks to the door.
+        Pizza served = other.GetComponent<Pizza>();
+        if(!canDo && !leaving && served != null && served.cooked && served.typeOfPizza == pizza)
+        {
+            Destroy(other.gameObject);
+            leaving = true;
+            move = true;
+            rb.isKinematic = false;
+            currentPoint = doorPoint;
+        }
     }
 }

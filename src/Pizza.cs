@@ -50,4 +50,18 @@ public class Pizza : MonoBehaviour {
             typeOfPizza = "GREEN PEPPERS";
         }
 	}
+
+    void OnTriggerEnter(Collider other)
+    {
+        // An ingredient counts once, by its tag, and then stays on the pizza.
+        if(other.tag == "pepperoni") pepperoni++;
+        else if(other.tag == "cheese") cheese++;
+        else if(other.tag == "bacon") bacon++;
+        else if(other.tag == "sausage") sausage++;
+        else if(other.tag == "bolives") bolive++;
+        else if(other.tag == "gpeppers") gpepper++;
+        else if(other.tag == "ketchup") hasKetchup = true;
+        else return;
+        other.transform.SetParent(transform);
+    }
 }
