@@ -186,12 +186,14 @@ public static class Shop
         {
             look[o] = o.activeInHierarchy ? "shown" : "hidden";
             if (!o.activeInHierarchy) continue;
-            if (o.GetComponent<Text>() != null) look[o.GetComponent<Text>()] = o.name + ": " + o.GetComponent<Text>().text;
+            Text text = o.GetComponent<Text>();
+            if (text != null) look[text] = o.name + ": " + text.text;
             AudioSource sound = o.GetComponent<AudioSource>();
             if (sound?.plays > 0) look[(sound, sound.plays)] = "sound " + sound.clip.name;
             Animator animator = o.GetComponent<Animator>();
             if (animator?.parameters != null) look[animator] = o.name + " animation " + string.Join(", ", animator.parameters.Select(p => p.Key + "=" + p.Value));
-            if (o.GetComponent<Camera>() != null) look[o.GetComponent<Camera>()] = o.name + " field of view " + o.GetComponent<Camera>().fieldOfView;
+            Camera camera = o.GetComponent<Camera>();
+            if (camera != null) look[camera] = o.name + " field of view " + camera.fieldOfView;
         }
         look["cursor"] = "cursor " + Cursor.lockState + (Cursor.visible ? ", shown" : ", hidden");
         return look;
