@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -92,8 +93,7 @@ public class PlayerController : MonoBehaviour
         }
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
-        // Only hits within 3 units count; if nothing is hit the prompt text keeps whatever was
-        // last set.
+        // Only hits within 3 units count; if nothing is hit the prompt text is cleared.
         if(Physics.Raycast(ray, out hit, 3))
         {
             if(hit.collider.gameObject.tag == "NPC" && hit.collider.GetComponent<NPCController>().canDrop)
@@ -188,6 +188,10 @@ public class PlayerController : MonoBehaviour
                 fText.GetComponent<Text>().text = string.Empty;
             }
         }
+        else
+        {
+            fText.GetComponent<Text>().text = string.Empty;
+        }
         //RIGHT
         if(Input.GetKey(KeyCode.Q))
         {
@@ -200,7 +204,7 @@ public class PlayerController : MonoBehaviour
         }
         else if (Input.GetKeyUp(KeyCode.Q))
         {
-            foreach (Transform child in pickupRight.transform)
+            foreach (Transform child in pickupRight.transform.Cast<Transform>().ToArray())
             {
                 child.transform.SetParent(null);
                 child.GetComponent<Rigidbody>().isKinematic = false;
@@ -223,7 +227,7 @@ public class PlayerController : MonoBehaviour
         }
         else if (Input.GetKeyUp(KeyCode.E))
         {
-            foreach (Transform child in pickupLeft.transform)
+            foreach (Transform child in pickupLeft.transform.Cast<Transform>().ToArray())
             {
                 child.transform.SetParent(null);
                 child.GetComponent<Rigidbody>().isKinematic = false;
@@ -237,7 +241,7 @@ public class PlayerController : MonoBehaviour
         // holdingLeft.
         if (Input.GetKeyUp(KeyCode.Mouse1))
         {
-            foreach (Transform child in pickupLeft.transform)
+            foreach (Transform child in pickupLeft.transform.Cast<Transform>().ToArray())
             {
                 child.transform.SetParent(null);
                 child.GetComponent<Rigidbody>().isKinematic = false;
@@ -248,7 +252,7 @@ public class PlayerController : MonoBehaviour
         // Same for the right hand with the left mouse button.
         if (Input.GetKeyUp(KeyCode.Mouse0))
         {
-            foreach (Transform child in pickupRight.transform)
+            foreach (Transform child in pickupRight.transform.Cast<Transform>().ToArray())
             {
                 child.transform.SetParent(null);
                 child.GetComponent<Rigidbody>().isKinematic = false;

@@ -114,8 +114,11 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
         public void Translate(Vector3 translation) => position += rotation * translation;
-        // Walks a copy, so that a loop may take children off their parent.
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+        // Walks the children by index as they stand at each step, as the engine does.
+        public IEnumerator GetEnumerator()
+        {
+            for (int i = 0; i < children.Count; i++) yield return children[i];
+        }
     }
 
     public class Behaviour : Component { public bool enabled = true; }
