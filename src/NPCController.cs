@@ -47,7 +47,7 @@ public class NPCController : MonoBehaviour {
     {
         if(canDrop)
         {
-            GameObject p = Instantiate(paper, transform.GetChild(0).position, Quaternion.identity) as GameObject;
+            GameObject p = Instantiate(paper, transform.GetChild(0).position, Quaternion.identity);
             // The paper prefab must hold a Text two levels down under its first child, or this
             // throws.
             p.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = pizza;
